@@ -88,6 +88,7 @@ namespace ConfiguratorUI
         public MainWindow()
         {
             InitializeComponent();
+            Application.Current.Exit += App_Exit;
             buttonClickedTaskCompletionSource = new TaskCompletionSource<bool>();
             AdapterListView.ItemsSource = Adapters;
             this.DataContext = this;

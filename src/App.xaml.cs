@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace ConfiguratorUI
+{
+    public partial class App : Application
+    {
+    }
+}
