@@ -89,6 +89,8 @@ namespace ConfiguratorUI
         {
             InitializeComponent();
             Application.Current.Exit += App_Exit;
+            pluginLinkAll.RequestNavigate += Hyperlink_RequestNavigate;
+            pluginLinkNotepad.RequestNavigate += Hyperlink_RequestNavigate;
             buttonClickedTaskCompletionSource = new TaskCompletionSource<bool>();
             AdapterListView.ItemsSource = Adapters;
             this.DataContext = this;
@@ -428,6 +430,7 @@ namespace ConfiguratorUI
 
         private async Task Check3rdPartyFirewall()
         {
+            firewallDetected = false;
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\SecurityCenter2", "SELECT * FROM FirewallProduct"))
             {
                 foreach (ManagementObject firewall in searcher.Get())
@@ -441,8 +444,8 @@ namespace ConfiguratorUI
                         break;
                     }
                 }
-                // firewallDetected is never reset, so once a third-party firewall is seen, every
-                // later run shows this warning again and was3rdPartyRun stays false.
+                // firewallDetected is cleared at the start of each check, so the warning shows
+                // only while a third-party firewall is active.
                 if (firewallDetected)
                 {
                     Dispatcher.Invoke(() =>
@@ -480,14 +483,14 @@ namespace ConfiguratorUI
                 {
                     int osBuild = int.Parse(os["BuildNumber"].ToString());
                     string osVersion = "";
-                    // Build numbers of 22000 and above are reported as Windows 11, and 10241
-                    // through 21999 as Windows 10. Anything else, including 10240 itself, sets
+                    // Build numbers of 22000 and above are reported as Windows 11, and 10240
+                    // (Windows 10's first release) through 21999 as Windows 10. Anything else sets
                     // validWindowsVersion to false and leaves osVersion empty.
                     if (osBuild >= 22000)
                     {
                         osVersion = "Windows 11";
                     }
-                    else if (osBuild > 10240 && osBuild < 22000)
+                    else if (osBuild >= 10240 && osBuild < 22000)
                     {
                         osVersion = "Windows 10";
                     }
@@ -720,11 +723,10 @@ namespace ConfiguratorUI
                 Dispatcher.Invoke(() => { LoadingSpinnerCPU.Visibility = Visibility.Hidden; LoadingSpinnerAllCPU.Visibility = Visibility.Hidden; RunAllSet1Loading.Visibility = Visibility.Hidden; CPULoading.Visibility = Visibility.Hidden; });
                 // Relies on the TimeSpan "hh:mm:ss.fffffff" format. Index 1 is minutes and index 2
                 // is seconds with the fraction, and hours are not counted. For example,
-                // "00:01:02.5" gives 60 + 2.5 = 62.5 s.
+                // "00:01:02.5" gives 60 + 2.5 = 62.5 s. A failed smoothing run returns "invalid",
+                // which fails the CPU row as a slow CPU does.
                 string[] timeSplit = cpuTime.Split(':');
-                double minutesInSeconds = double.Parse(timeSplit[1]) * 60;
-                double seconds = double.Parse(timeSplit[2]);
-                double totalTime = minutesInSeconds + seconds;
+                double totalTime = cpuTime == "invalid" ? double.MaxValue : double.Parse(timeSplit[1]) * 60 + double.Parse(timeSplit[2]);
                 // The CPU passes only if the whole stress test takes 12.5 s or less. A larger
                 // total marks the CPU row as failed.
                 double fiveMinutesInSeconds = 12.5;
@@ -981,8 +983,8 @@ namespace ConfiguratorUI
                         await NICMenu();
                     }
                     // On success the adapter row gets a check mark. Otherwise the red X set
-                    // earlier by Skip or Cancel is hidden instead.
-                    Dispatcher.Invoke(() => { if (wasIPSet) SpecsCheck6.Visibility = Visibility.Visible; else SpecsRedX6.Visibility = Visibility.Hidden; });
+                    // earlier by Skip or Cancel stays visible.
+                    Dispatcher.Invoke(() => { if (wasIPSet) SpecsCheck6.Visibility = Visibility.Visible; else SpecsRedX6.Visibility = Visibility.Visible; });
                 }
             }
             Dispatcher.Invoke(() =>
@@ -993,10 +995,9 @@ namespace ConfiguratorUI
                 CancelNICMainButton.Visibility = Visibility.Hidden;
                 Progress.Value += Progress.Maximum / numTasks;
             });
-            // The RAM bands are: more than 4 and less than 8 GB is a warning with a check mark,
-            // less than 4 GB is a failure, and 8 GB or more passes. Exactly 4 GB falls to the
-            // passing else branch.
-            if (totalMemoryGB < 8 && totalMemoryGB > 4)
+            // The RAM bands are: 4 GB up to less than 8 GB is a warning with a check mark, less
+            // than 4 GB is a failure, and 8 GB or more passes.
+            if (totalMemoryGB < 8 && totalMemoryGB >= 4)
             {
                 Dispatcher.Invoke(() => { SpecsCheck7.Visibility = Visibility.Visible; });
                 Dispatcher.Invoke(() => { SpecsMessage.Text = AllMessage.Text = "Warning: We have detected that the amount of available RAM on your device is between 4 and 8 GB. We recommend 8 GB or more, as you may experience unexpected issues with lower amounts. Click 'Proceed with Remaining Checks' to continue."; });
@@ -1148,14 +1149,11 @@ namespace ConfiguratorUI
                         " but were unable to install the NCnetic G&M code editor plugin. Instructions to manually install the plugin can be found here: ";
                         pluginLinkAll.TextDecorations = TextDecorations.Underline;
                         pluginLinkAll.NavigateUri = new Uri("https://ncnetic.com/notepad-gcode-plugin");
-                        pluginLinkAll.RequestNavigate += Hyperlink_RequestNavigate;
-                        // The hyperlink objects are fields and are reused across runs. Each
-                        // failure adds another RequestNavigate handler, so a later click opens the
-                        // page once per attached handler.
+                        // The hyperlink objects are fields and are reused across runs. Their
+                        // RequestNavigate handlers are attached once, in the constructor.
                         AllMessage.Inlines.Add(pluginLinkAll);
                         pluginLinkNotepad.TextDecorations = TextDecorations.Underline;
                         pluginLinkNotepad.NavigateUri = new Uri("https://ncnetic.com/notepad-gcode-plugin");
-                        pluginLinkNotepad.RequestNavigate += Hyperlink_RequestNavigate;
                         NotepadMessage.Inlines.Add(pluginLinkNotepad);
                     });
                     await DisplayError();
