@@ -38,7 +38,7 @@ namespace SpeedTest
             int count = points.Count;
             double[] speeds = new double[count];
             // Forward from rest: never above vmax, nor more than amax allows over the segment
-            // (v² = v0² + 2·a·d).
+            // (v^2 = v0^2 + 2*a*d).
             for (int i = 1; i < count; i++)
             {
                 speeds[i] = Math.Min(vmax, Math.Sqrt(speeds[i - 1] * speeds[i - 1] + 2 * amax * Distance(points[i - 1], points[i])));
