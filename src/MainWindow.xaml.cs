@@ -18,6 +18,7 @@ using System.Drawing;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
@@ -723,10 +724,11 @@ namespace ConfiguratorUI
                 Dispatcher.Invoke(() => { LoadingSpinnerCPU.Visibility = Visibility.Hidden; LoadingSpinnerAllCPU.Visibility = Visibility.Hidden; RunAllSet1Loading.Visibility = Visibility.Hidden; CPULoading.Visibility = Visibility.Hidden; });
                 // Relies on the TimeSpan "hh:mm:ss.fffffff" format. Index 1 is minutes and index 2
                 // is seconds with the fraction, and hours are not counted. For example,
-                // "00:01:02.5" gives 60 + 2.5 = 62.5 s. A failed smoothing run returns "invalid",
-                // which fails the CPU row as a slow CPU does.
+                // "00:01:02.5" gives 60 + 2.5 = 62.5 s. TimeSpan always writes its fraction with
+                // '.', so the parts are read in the invariant culture, not the PC's own. A failed
+                // smoothing run returns "invalid", which fails the CPU row as a slow CPU does.
                 string[] timeSplit = cpuTime.Split(':');
-                double totalTime = cpuTime == "invalid" ? double.MaxValue : double.Parse(timeSplit[1]) * 60 + double.Parse(timeSplit[2]);
+                double totalTime = cpuTime == "invalid" ? double.MaxValue : double.Parse(timeSplit[1], CultureInfo.InvariantCulture) * 60 + double.Parse(timeSplit[2], CultureInfo.InvariantCulture);
                 // The CPU passes only if the whole stress test takes 12.5 s or less. A larger
                 // total marks the CPU row as failed.
                 double fiveMinutesInSeconds = 12.5;
@@ -894,6 +896,8 @@ namespace ConfiguratorUI
                     }
                     adaptersChecked = true;
                 }
+                // Counted from the list itself, so a later run that skips the fill still sees it.
+                numAdapter = Adapters.Count;
                 Dispatcher.Invoke(() =>
                 {
                     NICFetchMessage.Visibility = Visibility.Hidden;

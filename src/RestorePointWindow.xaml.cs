@@ -11,6 +11,13 @@ namespace ConfiguratorUI
             InitializeComponent();
         }
 
+        // The owner's flag is cleared when the dialog opens, so only a restore point created
+        // in this dialog sets it. Cancel and the title-bar X both leave it false.
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((MainWindow)Owner).restorePointCreated = false;
+        }
+
         private void CreateButton_Click(object sender, RoutedEventArgs e)
         {
             bool wasRestorePointCreated = false;
@@ -45,7 +52,6 @@ namespace ConfiguratorUI
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
-            ((MainWindow)Owner).restorePointCreated = false;
             Close();
         }
     }
