@@ -92,7 +92,7 @@ namespace ConfiguratorUI
             Application.Current.Exit += App_Exit;
             pluginLinkAll.RequestNavigate += Hyperlink_RequestNavigate;
             pluginLinkNotepad.RequestNavigate += Hyperlink_RequestNavigate;
-            buttonClickedTaskCompletionSource = new TaskCompletionSource<bool>();
+            buttonClickedTaskCompletionSource = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             AdapterListView.ItemsSource = Adapters;
             this.DataContext = this;
             this.Header.Content += ExtractVersion();
@@ -330,17 +330,17 @@ namespace ConfiguratorUI
                     {
                         if (asdf[j].StartsWith("X") || asdf[j].StartsWith("x"))
                         {
-                            try { numValX = Convert.ToDouble(asdf[j].Substring(1)); }
+                            try { numValX = Convert.ToDouble(asdf[j].Substring(1), CultureInfo.InvariantCulture); }
                             catch { }
                         }
                         if (asdf[j].StartsWith("Y") || asdf[j].StartsWith("y"))
                         {
-                            try { numValY = Convert.ToDouble(asdf[j].Substring(1)); }
+                            try { numValY = Convert.ToDouble(asdf[j].Substring(1), CultureInfo.InvariantCulture); }
                             catch { }
                         }
                         if (asdf[j].StartsWith("Z") || asdf[j].StartsWith("z"))
                         {
-                            try { numValZ = Convert.ToDouble(asdf[j].Substring(1)); }
+                            try { numValZ = Convert.ToDouble(asdf[j].Substring(1), CultureInfo.InvariantCulture); }
                             catch { }
                         }
                     }
@@ -353,19 +353,20 @@ namespace ConfiguratorUI
                 }
             }
             // Header lines for the smoothing input come first, then one "X Y Z 100" line per
-            // point. The values use the current culture's number format.
+            // point. The values are written with '.' for decimals, as the G-code is read, whatever
+            // the PC's number format.
             List<string> input = new List<string>
             {
-                "JERK " + Jerk.ToString(),
-                "amax " + amax.ToString(),
-                "vmax " + vmax.ToString(),
+                "JERK " + Jerk.ToString(CultureInfo.InvariantCulture),
+                "amax " + amax.ToString(CultureInfo.InvariantCulture),
+                "vmax " + vmax.ToString(CultureInfo.InvariantCulture),
                 "NBpts " + NBpts.ToString(),
-                "step " + step.ToString(),
+                "step " + step.ToString(CultureInfo.InvariantCulture),
                 "limit " + limit.ToString(),
             };
             foreach (Point3D vertex in point3DList)
             {
-                input.Add(string.Format("{0} {1} {2} 100", vertex.X, vertex.Y, vertex.Z));
+                input.Add(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} 100", vertex.X, vertex.Y, vertex.Z));
             }
             File.WriteAllLines(smoothingInputFile, input);
             try
@@ -1371,7 +1372,7 @@ namespace ConfiguratorUI
             Dispatcher.Invoke(() => { ProceedErrorButton.Visibility = Visibility.Visible; });
             // Every wait in the flow shares this single completion source, so an error pause and a
             // NIC menu prompt are released by whichever of the Proceed, Skip or Cancel buttons is
-            // clicked first. The click handlers must replace the source after each SetResult, or
+            // clicked first. The click handlers must replace the source before each SetResult, or
             // the next await would complete at once.
             await buttonClickedTaskCompletionSource.Task;
         }
@@ -1398,11 +1399,10 @@ namespace ConfiguratorUI
 
         private async void ProceedErrorButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            // SetResult must come before the source is replaced, so the awaiting step resumes with
-            // true. Replacing it afterwards arms the next wait. If the order is swapped, the
-            // waiting step never wakes.
-            buttonClickedTaskCompletionSource.SetResult(true);
-            buttonClickedTaskCompletionSource = new TaskCompletionSource<bool>();
+            // The fresh source is put in place before the old one is completed, and the waiting
+            // step resumes on the pool, not inside this handler. So the next prompt waits on the
+            // fresh source, and the hide below runs before that prompt shows Proceed again.
+            System.Threading.Interlocked.Exchange(ref buttonClickedTaskCompletionSource, new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously)).SetResult(true);
             Dispatcher.Invoke(() => { ProceedErrorButton.Visibility = Visibility.Hidden; });
         }
 
@@ -1410,17 +1410,15 @@ namespace ConfiguratorUI
         {
             Dispatcher.Invoke(() => { SkipNICMainButton.Visibility = Visibility.Hidden; });
             // Completes the pending NICMenu wait with true, meaning proceed. The fresh source
-            // created next belongs to whatever prompt comes after.
-            buttonClickedTaskCompletionSource.SetResult(true);
-            buttonClickedTaskCompletionSource = new TaskCompletionSource<bool>();
+            // put in its place first belongs to whatever prompt comes after.
+            System.Threading.Interlocked.Exchange(ref buttonClickedTaskCompletionSource, new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously)).SetResult(true);
         }
 
         private async void SkipNICMainButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             // Completes the wait with false, so NICMenu returns false and SetSpecs skips adapter
             // setup. specStatus is cleared so the specs row ends in failure.
-            buttonClickedTaskCompletionSource.SetResult(false);
-            buttonClickedTaskCompletionSource = new TaskCompletionSource<bool>();
+            System.Threading.Interlocked.Exchange(ref buttonClickedTaskCompletionSource, new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously)).SetResult(false);
             specStatus = false;
             Dispatcher.Invoke(() =>
             {
@@ -1436,8 +1434,7 @@ namespace ConfiguratorUI
             // Cancel also resolves with false, and it hides the adapter list as well. The hides
             // run directly, without Dispatcher.Invoke, because the Click handler already runs on
             // the UI thread.
-            buttonClickedTaskCompletionSource.SetResult(false);
-            buttonClickedTaskCompletionSource = new TaskCompletionSource<bool>();
+            System.Threading.Interlocked.Exchange(ref buttonClickedTaskCompletionSource, new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously)).SetResult(false);
             ProceedNICMainButton.Visibility = Visibility.Hidden;
             CancelNICMainButton.Visibility = Visibility.Hidden;
             SkipNICMainButton.Visibility = Visibility.Hidden;

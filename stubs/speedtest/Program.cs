@@ -3,6 +3,7 @@
 // output.txt into its working folder, one "X Y Z V" line per point.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -16,21 +17,21 @@ namespace SpeedTest
             string inputPath = string.Join(" ", args);
             Dictionary<string, double> header = new Dictionary<string, double>();
             List<double[]> points = new List<double[]>();
-            // Numbers are in the current culture's format, as the caller writes them.
+            // Numbers use '.' for decimals, as the caller writes them.
             foreach (string line in File.ReadAllLines(inputPath))
             {
                 string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 2)
                 {
-                    header[words[0]] = double.Parse(words[1]);
+                    header[words[0]] = double.Parse(words[1], CultureInfo.InvariantCulture);
                 }
                 else if (words.Length == 4)
                 {
-                    points.Add(words.Take(3).Select(double.Parse).ToArray());
+                    points.Add(words.Take(3).Select(word => double.Parse(word, CultureInfo.InvariantCulture)).ToArray());
                 }
             }
             double[] speeds = PlanSpeeds(points, header["amax"], header["vmax"], (int)header["NBpts"], header["step"], (int)header["limit"]);
-            File.WriteAllLines("output.txt", points.Select((point, i) => string.Format("{0} {1} {2} {3}", point[0], point[1], point[2], speeds[i])));
+            File.WriteAllLines("output.txt", points.Select((point, i) => string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", point[0], point[1], point[2], speeds[i])));
         }
 
         private static double[] PlanSpeeds(List<double[]> points, double amax, double vmax, int neighbours, double step, int limit)
