@@ -312,15 +312,15 @@ namespace ConfiguratorUI
             bool wasSmoothingCalculated = false;
             for (int i = 0; i < lines.Count; i++)
             {
-                List<string> asdf = lines[i].Split(' ').ToList<string>();
-                for (int j = 0; j < asdf.Count; j++)
+                List<string> tokens = lines[i].Split(' ').ToList<string>();
+                for (int j = 0; j < tokens.Count; j++)
                 {
                     // The G word stays in effect across lines: NumVal keeps its last parsed value
                     // until another G token appears. A token that does not parse as an integer
                     // leaves the previous mode unchanged.
-                    if (asdf[j].StartsWith("G") || asdf[j].StartsWith("g"))
+                    if (tokens[j].StartsWith("G") || tokens[j].StartsWith("g"))
                     {
-                        try { NumVal = Convert.ToInt32(asdf[j].Substring(1)); }
+                        try { NumVal = Convert.ToInt32(tokens[j].Substring(1)); }
                         catch { }
                     }
                     // Coordinates are only taken while the current G mode is 0 or 1. Axes missing
@@ -328,19 +328,19 @@ namespace ConfiguratorUI
                     // last known X, Y and Z.
                     if (NumVal == 0 || NumVal == 1)
                     {
-                        if (asdf[j].StartsWith("X") || asdf[j].StartsWith("x"))
+                        if (tokens[j].StartsWith("X") || tokens[j].StartsWith("x"))
                         {
-                            try { numValX = Convert.ToDouble(asdf[j].Substring(1), CultureInfo.InvariantCulture); }
+                            try { numValX = Convert.ToDouble(tokens[j].Substring(1), CultureInfo.InvariantCulture); }
                             catch { }
                         }
-                        if (asdf[j].StartsWith("Y") || asdf[j].StartsWith("y"))
+                        if (tokens[j].StartsWith("Y") || tokens[j].StartsWith("y"))
                         {
-                            try { numValY = Convert.ToDouble(asdf[j].Substring(1), CultureInfo.InvariantCulture); }
+                            try { numValY = Convert.ToDouble(tokens[j].Substring(1), CultureInfo.InvariantCulture); }
                             catch { }
                         }
-                        if (asdf[j].StartsWith("Z") || asdf[j].StartsWith("z"))
+                        if (tokens[j].StartsWith("Z") || tokens[j].StartsWith("z"))
                         {
-                            try { numValZ = Convert.ToDouble(asdf[j].Substring(1), CultureInfo.InvariantCulture); }
+                            try { numValZ = Convert.ToDouble(tokens[j].Substring(1), CultureInfo.InvariantCulture); }
                             catch { }
                         }
                     }
@@ -732,8 +732,8 @@ namespace ConfiguratorUI
                 double totalTime = cpuTime == "invalid" ? double.MaxValue : double.Parse(timeSplit[1], CultureInfo.InvariantCulture) * 60 + double.Parse(timeSplit[2], CultureInfo.InvariantCulture);
                 // The CPU passes only if the whole stress test takes 12.5 s or less. A larger
                 // total marks the CPU row as failed.
-                double fiveMinutesInSeconds = 12.5;
-                if (totalTime > fiveMinutesInSeconds)
+                double cpuTimeLimitSeconds = 12.5;
+                if (totalTime > cpuTimeLimitSeconds)
                 {
                     specStatus = false;
                     Dispatcher.Invoke(() => { SpecsRedX1.Visibility = Visibility.Visible; });
