@@ -583,7 +583,6 @@ namespace ConfiguratorUI
                 {
                     string model = drive["Caption"].ToString();
                     string mediaType = drive["MediaType"].ToString();
-                    string interfaceType = drive["InterfaceType"] != null ? drive["InterfaceType"].ToString() : "Unknown";
                     string driveInfo = $"{model} {mediaType} \n";
                     Specs.Content += driveInfo;
                 }
