@@ -1371,8 +1371,8 @@ namespace ConfiguratorUI
             Dispatcher.Invoke(() => { ProceedErrorButton.Visibility = Visibility.Visible; });
             // Every wait in the flow shares this single completion source, so an error pause and a
             // NIC menu prompt are released by whichever of the Proceed, Skip or Cancel buttons is
-            // clicked first. The click handlers must replace the source before each SetResult, or
-            // the next await would complete at once.
+            // clicked first. Each click goes through ReleaseButtonWait, which replaces the source
+            // before completing it, or the next await would complete at once.
             await buttonClickedTaskCompletionSource.Task;
         }
 
@@ -1396,28 +1396,35 @@ namespace ConfiguratorUI
             return await buttonClickedTaskCompletionSource.Task;
         }
 
+        /// <summary>
+        /// Ends the pending DisplayError or NICMenu wait with result. The fresh source is put in
+        /// place before the old one is completed, and the waiting step resumes on the pool, not
+        /// inside the click handler. So the next prompt waits on the fresh source, and whatever
+        /// the handler does after this call runs before that prompt shows its buttons again.
+        /// </summary>
+        private void ReleaseButtonWait(bool result)
+        {
+            System.Threading.Interlocked.Exchange(ref buttonClickedTaskCompletionSource, new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously)).SetResult(result);
+        }
+
         private async void ProceedErrorButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            // The fresh source is put in place before the old one is completed, and the waiting
-            // step resumes on the pool, not inside this handler. So the next prompt waits on the
-            // fresh source, and the hide below runs before that prompt shows Proceed again.
-            System.Threading.Interlocked.Exchange(ref buttonClickedTaskCompletionSource, new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously)).SetResult(true);
+            ReleaseButtonWait(true);
             Dispatcher.Invoke(() => { ProceedErrorButton.Visibility = Visibility.Hidden; });
         }
 
         private async void ProceedNICMainButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             Dispatcher.Invoke(() => { SkipNICMainButton.Visibility = Visibility.Hidden; });
-            // Completes the pending NICMenu wait with true, meaning proceed. The fresh source
-            // put in its place first belongs to whatever prompt comes after.
-            System.Threading.Interlocked.Exchange(ref buttonClickedTaskCompletionSource, new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously)).SetResult(true);
+            // Completes the pending NICMenu wait with true, meaning proceed.
+            ReleaseButtonWait(true);
         }
 
         private async void SkipNICMainButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             // Completes the wait with false, so NICMenu returns false and SetSpecs skips adapter
             // setup. specStatus is cleared so the specs row ends in failure.
-            System.Threading.Interlocked.Exchange(ref buttonClickedTaskCompletionSource, new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously)).SetResult(false);
+            ReleaseButtonWait(false);
             specStatus = false;
             Dispatcher.Invoke(() =>
             {
@@ -1433,7 +1440,7 @@ namespace ConfiguratorUI
             // Cancel also resolves with false, and it hides the adapter list as well. The hides
             // run directly, without Dispatcher.Invoke, because the Click handler already runs on
             // the UI thread.
-            System.Threading.Interlocked.Exchange(ref buttonClickedTaskCompletionSource, new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously)).SetResult(false);
+            ReleaseButtonWait(false);
             ProceedNICMainButton.Visibility = Visibility.Hidden;
             CancelNICMainButton.Visibility = Visibility.Hidden;
             SkipNICMainButton.Visibility = Visibility.Hidden;
